@@ -66,6 +66,7 @@ namespace BeastBreaker.Scoring
             {
                 onMoteCountIncrease?.Invoke(moteData);
             }
+            moteCountFill.fillAmount = moteData.startMoteCount.percent;
         }
     }
 }

@@ -57,8 +57,8 @@ namespace BeastBreaker.Scoring
             totalRenown = new Resource();
             // Renown needed for one level; both the bar max and the level-up loop use it.
             nextLevel = new Resource(20_000);
-            // Clamps at max, and OnActualRenownGain wraps overflow into a level-up.
-            actualRenown = new Resource(current: 0, max: nextLevel.amount, clampsAtMax: true);
+            // Not clamped, so OnActualRenownGain can wrap the overflow into level-ups.
+            actualRenown = new Resource(current: 0, max: nextLevel.amount);
 
             actualRenown.onGain += OnActualRenownGain;
 
@@ -224,8 +224,8 @@ namespace BeastBreaker.Scoring
 
         private void OnActualRenownGain(ResourceChangeRecord record)
         {
-            // One wrap per gain, so a single gain larger than max levels up only once here.
-            if(actualRenown.amount >= actualRenown.max)
+            // Wraps as often as needed, so a single gain larger than max levels up more than once.
+            while(actualRenown.amount >= actualRenown.max)
             {
                 level.Gain(1);
                 actualRenown.Lose(actualRenown.max);

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BeastBreaker.Data
+{
+    public class BeastIdentity : ScriptableObject
+    {
+        public string displayName;
+    }
+}
