@@ -78,7 +78,7 @@ public static class Program
         var renownView = Set(renown.AddComponent<TotalRenownView>(), "fader", Fader(renown),
             "totalRenownLabel", Label(renown, "total"), "levelFill", Child(renown, "level bar").AddComponent<Image>());
         var motes = Child(root, "motes");
-        Pool(motes, out var mote);
+        var motePool = Pool(motes, out var mote);
         var pings = Pool(mote, out var ping);
         Set(ping.AddComponent<PingView>(), "parentPool", pings);
         Set(mote.AddComponent<MoteView>(), "fader", Fader(mote), "sparkCount", Label(mote, "sparks"),
@@ -87,7 +87,7 @@ public static class Program
         var home = Child(root, "return home");
         Set(root.AddComponent<ScoringScreenViewController>(), "titleText", title.AddComponent<TMP_Text>(), "titleFader", Fader(title),
             "totalRenownView", renownView, "trackingStats", StatsList(root), "battleStats", StatsList(root),
-            "collectedMotesView", Set(motes.AddComponent<CollectedMotesView>(), "moteViewPool", motes.GetComponent<PrefabPool>(), "fader", Fader(motes)),
+            "collectedMotesView", Set(motes.AddComponent<CollectedMotesView>(), "moteViewPool", motePool, "fader", Fader(motes)),
             "companionFader", Fader(companion), "returnHomeButton", home.AddComponent<Button>(), "returnHomeFader", Fader(home));
         root.SetActive(true);
     }
@@ -95,10 +95,10 @@ public static class Program
     private static StatsListView StatsList(GameObject parent)
     {
         var list = Child(parent, "stats");
-        Pool(list, out var row);
+        var pool = Pool(list, out var row);
         Set(row.AddComponent<StatView>(), "fader", Fader(row), "nameText", Child(row, "stat").AddComponent<TMP_Text>(),
             "renownText", Child(row, "share").AddComponent<TMP_Text>());
-        return Set(list.AddComponent<StatsListView>(), "fader", Fader(list), "statViewPool", list.GetComponent<PrefabPool>());
+        return Set(list.AddComponent<StatsListView>(), "fader", Fader(list), "statViewPool", pool);
     }
 
     // The pool's prefab is an inactive template under it; rows spawn beside it.
