@@ -46,10 +46,12 @@ namespace BeastBreaker.Scoring
 
                 remainingMotes -= 1;
                 onMoteCountIncrease?.Invoke(moteData);
-                await new WaitForTween(moteCountFill.DOFillAmount(moteData.startMoteCount.percent, delayBetweenMoteCount)).ConfigureAwait(cancellationToken);
+                // The handler has already wrapped a full count to 0, so the bar fills to the end first.
+                var wrapped = moteData.startMoteCount.amount == 0;
+                await new WaitForTween(moteCountFill.DOFillAmount(wrapped ? 1f : moteData.startMoteCount.percent, delayBetweenMoteCount)).ConfigureAwait(cancellationToken);
 
-                // Empties the bar when the count reaches its max.
-                if (moteData.startMoteCount.isAtMax)
+                // Empties the bar when the count reached its max.
+                if (wrapped)
                     moteCountFill.fillAmount = 0;
             }
 

@@ -283,8 +283,10 @@ namespace BeastBreaker.Scoring
 
             level.SetAmount(GlobalGameData.I.avatarData.renownLevel);
             totalRenown.SetAmount(baseRenownReward);
-            // The bar starts with the base reward added to the renown already carried.
+            // The bar starts with the base reward added to the renown already carried, wrapped
+            // into levels like any gain.
             actualRenown.SetAmount((int)totalRenown + GlobalGameData.I.avatarData.renownExp);
+            OnActualRenownGain(null);
 
             PlayAnimation();
         }

@@ -24,7 +24,7 @@ public class ScoringScreenTests
     private static string[] Shown(string name) =>
         Object.FindObjectsOfType<TMP_Text>().Where(t => t.gameObject.name == name).Select(t => t.text).ToArray();
 
-    private static float Fill(string name) => Object.FindObjectsOfType<Image>().Single(i => i.gameObject.name == name).fillAmount;
+    private static float Fill(string name) => Object.FindObjectsOfType<Image>().Where(i => i.gameObject.name == name).Select(i => i.fillAmount).SingleOrDefault();
 
     // The sample's end: 10,000 + 1,500 renown, 5,000 carried; 11 motes make 1 spark and 3 of 8.
     private static void AssertSampleAtItsEnd()
@@ -44,6 +44,17 @@ public class ScoringScreenTests
     {
         Play(File.ReadAllLines("results.txt"));
         AssertSampleAtItsEnd();
+
+        // The eighth mote fills the bar to the end before it empties.
+        Program.Open(Program.ReadResults(File.ReadAllLines("results.txt")));
+        var most = 0f;
+        for (var frame = 0; frame < 1000; frame++, Host.Frame())
+            most = System.Math.Max(most, Fill("mote bar"));
+        Assert.True(most > 7 / 8f);
+
+        // 15,000 carried and the 11,000 base pass a level before any stat row: 6,000 on the bar.
+        Play(new[] { "beast Boar", "renown 11000", "avatar 1 15000" });
+        Assert.Equal(6_000 / 20_000f, Fill("level bar"));
     }
 
     [Fact]
