@@ -45,7 +45,5 @@ namespace BeastBreaker.Resources
             this.amount = amount;
             onChange?.Invoke();
         }
-
-        public static explicit operator int(Resource resource) => resource.amount;
     }
 }

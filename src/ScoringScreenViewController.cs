@@ -285,7 +285,7 @@ namespace BeastBreaker.Scoring
             totalRenown.SetAmount(baseRenownReward);
             // The bar starts with the base reward added to the renown already carried, wrapped
             // into levels like any gain.
-            actualRenown.SetAmount((int)totalRenown + GlobalGameData.I.avatarData.renownExp);
+            actualRenown.SetAmount(totalRenown.amount + GlobalGameData.I.avatarData.renownExp);
             OnActualRenownGain(null);
 
             PlayAnimation();
