@@ -173,7 +173,7 @@ namespace BeastBreaker.Scoring
             // The totals are set straight from the data, since stats not yet shown never raised
             // OnStatShown.
             totalRenown.SetAmount(CalculateTotalRenown());
-            actualRenown.SetAmount(CalculateActualRenown(totalRenown.amount).Item1);
+            actualRenown.SetAmount(CalculateActualRenown(totalRenown.amount).exp);
         }
 
         private int CalculateTotalRenown()
@@ -189,15 +189,14 @@ namespace BeastBreaker.Scoring
         /// Returns (leftover renown, new level). With 5,000 stored and a 40,000 total: 45,000 minus
         /// two 20,000 levels leaves 5,000 and adds 2 to the level.
         /// </summary>
-        private (int,int) CalculateActualRenown(int total)
+        private (int exp, int level) CalculateActualRenown(int total)
         {
-            var flooredBaseRenown = GlobalGameData.I.avatarData.renownExp + total;
-            var state = (currentPool: flooredBaseRenown, toAdd: GlobalGameData.I.avatarData.renownLevel);
+            var state = (exp: GlobalGameData.I.avatarData.renownExp + total, level: GlobalGameData.I.avatarData.renownLevel);
 
-            while (state.currentPool >= nextLevel.amount)
+            while (state.exp >= nextLevel.amount)
             {
-                state.currentPool -= nextLevel.amount;
-                state.toAdd++;
+                state.exp -= nextLevel.amount;
+                state.level++;
             }
 
             return state;
@@ -237,9 +236,9 @@ namespace BeastBreaker.Scoring
             // Recomputed from the data rather than read from the animated values, so the saved
             // result does not depend on how far the animation got.
             var total = CalculateTotalRenown();
-            var calculateActualRenown = CalculateActualRenown(total);
-            GlobalGameData.I.avatarData.renownLevel = calculateActualRenown.Item2;
-            GlobalGameData.I.avatarData.renownExp = calculateActualRenown.Item1;
+            var result = CalculateActualRenown(total);
+            GlobalGameData.I.avatarData.renownLevel = result.level;
+            GlobalGameData.I.avatarData.renownExp = result.exp;
             SceneTransitioner.I.TransitionToScene(SceneTransitioner.SceneID.MENU, sceneData);
         }
 
